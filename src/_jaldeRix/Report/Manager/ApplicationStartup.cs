@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using _branoVo.Report.Utilities;
 using _branoVo.ReportAR6.UI;
 using Microsoft.Win32;
+using jaldeRix.Report.Manager;
 
 namespace _jaldeRix.Report.Manager
 {
@@ -177,7 +178,7 @@ namespace _jaldeRix.Report.Manager
                                 // Only entries of type ListXML carry a report settings node. Any
                                 // other entry type is closed without running anything, and bRetVal
                                 // stays false.
-                                if (ReportDialog.rptSelected.GetType().ToString() == "_jaldeRix.Report.Manager.ListXML")
+                                if (ReportDialog.rptSelected.GetType().ToString() == "jaldeRix.Report.Manager.ListXML")
                                 {
                                     WriteLog(xmlUtil.GetRessource(CommonResXFile, "LBL ReportInListXML", "Report in the list is XML Type settings"), "ReportManager(ReportManagerStartUp)");
                                     XmlNode xmlNode = ((ListXML)ReportDialog.rptSelected).CurrentNode;
@@ -233,6 +234,9 @@ namespace _jaldeRix.Report.Manager
                             }
                             if (boolFound)
                             {
+                                // rptPath is set from the found report as the interactive
+                                // branch sets it from the picked one.
+                                rptPath = FormatRepPath(xnode.SelectSingleNode("Path").InnerText.ToString()) + "\\" + xnode.SelectSingleNode("RptName").InnerText.ToString();
                                 bRetVal = RunReport(xnode);
                             }
                             else
@@ -611,7 +615,8 @@ namespace _jaldeRix.Report.Manager
             }
 
             // Only the last four characters decide the output, compared case-insensitively.
-            // rptPath must therefore hold at least four characters, or Substring throws. This line
+            // Both report branches set rptPath from the report's Path and RptName before this run;
+            // it must hold at least four characters, or Substring throws. This line
             // is outside any try block here, so the exception reaches the caller's catch.
             if (this.rptPath.Trim().Substring(this.rptPath.Trim().Length - 4).ToLower().CompareTo(".rpx") == 0)
             {
@@ -1629,7 +1634,7 @@ namespace _jaldeRix.Report.Manager
                     }
                     strLocalOpt = strLocalOpt + "</Options></ReportOptions>";
                     sOpt = FormatRepPath(p_ReportInfo.SelectSingleNode("OptionsPath").InnerText.ToString());
-                    if (commUtil.SetDesignMacro(sOpt, DesignRegPath + "\\design", RptFolder, RptProgDataFolder, "ReportDialog" + strRptId, strLocalOpt) == true)
+                    if (commUtil.SetDesignMacro(sOpt, DesignRegPath + "\\design", RptFolder, RptProgDataFolder, "ReportDialog" + strRptId, strLocalOpt) == false)
                     {
                         WriteLog(xmlUtil.GetRessource(CommonResXFile, "MSG FailedSaveMacro", "Failed to save Design Macro."), "ReportManager(SaveOptionsXML)");
                     }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using Microsoft.Win32;
+using _jaldeRix.Report.Manager;
 
 namespace jaldeRix.Report.Manager
 {
@@ -62,26 +63,12 @@ namespace jaldeRix.Report.Manager
                 }
             }
 
-            ApplicationStartup clsCommandLine;
             try
             {
-                // If no RegVersion argument is given, assPathManager stays empty.
-                clsCommandLine = new ApplicationStartup(assPathManager);
-
-                foreach (string cmd in args)
-                {
-                    CommandParameter = cmd.ToString().Trim();
-
-                    if (CommandParameter.Length > 0)
-                    {
-                        //Populate clsCommandLine object
-                        clsCommandLine.SetArgument(iPos, CommandParameter);
-                        iPos++;
-                    }
-                }
-                clsCommandLine.ReportManagerStartup();
-                clsCommandLine = null;
-
+                // Mono lays out ApplicationStartup, and so loads the libraries of its fields, when
+                // it compiles the method that uses it: that method is compiled only here, once the
+                // handler is registered and the manager folder is known.
+                StartApplication(args, iPos);
             }
             catch (System.IO.FileNotFoundException)
             {
@@ -89,8 +76,36 @@ namespace jaldeRix.Report.Manager
                 // code 100. Success returns 0.
                 return 100;
             }
+            catch (TypeLoadException)
+            {
+                // Mono reports such a library as a field type of ApplicationStartup that cannot
+                // be loaded.
+                return 100;
+            }
             return 0;
 
+        }
+
+        private void StartApplication(string[] args, int iPos)
+        {
+            string CommandParameter = "";
+            ApplicationStartup clsCommandLine;
+            // If no RegVersion argument is given, assPathManager stays empty.
+            clsCommandLine = new ApplicationStartup(assPathManager);
+
+            foreach (string cmd in args)
+            {
+                CommandParameter = cmd.ToString().Trim();
+
+                if (CommandParameter.Length > 0)
+                {
+                    //Populate clsCommandLine object
+                    clsCommandLine.SetArgument(iPos, CommandParameter);
+                    iPos++;
+                }
+            }
+            clsCommandLine.ReportManagerStartup();
+            clsCommandLine = null;
         }
 
         private string PathAddBack(string value)
