@@ -246,5 +246,23 @@ namespace ReportManager.Tests
             Assert.Equal(new[] { "The report XML output does not have any catalog content." }, install.Messages);
             Assert.Null(install.ViewerTitle);
         }
+
+        [Fact]
+        public void EncodedDataRequestGivesTheSameRows()
+        {
+            install.Edit("Data/2020Reports/ReportListing.xml", doc => doc.SelectSingleNode("//Report[UniqueId='CAT01']").AppendChild(doc.CreateElement("GetDataXprtManager")));
+            Assert.Equal(0, install.Run(null, "Silent=Y", "ReportId=CAT01", "SilentOpt=Y"));
+            Assert.Empty(install.Messages);
+            Assert.Equal(2, install.ViewerRows);
+        }
+
+        [Fact]
+        public void RunWithoutAnOpenDesignStopsAtTheDataRequest()
+        {
+            Environment.SetEnvironmentVariable("REPORTMANAGER_OPEN_DESIGN", null);
+            install.Run(null, "Silent=Y", "ReportId=CAT01", "SilentOpt=Y");
+            Assert.Equal(new[] { "An error occured while executing the first list of events." }, install.Messages);
+            Assert.Null(install.ViewerTitle);
+        }
     }
 }
