@@ -521,6 +521,7 @@ namespace _jaldeRix.Report.Manager
                         // follows.
                         if (optDlgOptions.GetStatus().IndexOf("CANCELLED") >= 0)
                         {
+                            optDlgOptions.Dispose();
                             optDlgOptions = null;
                             return true;
                         }
@@ -1497,7 +1498,7 @@ namespace _jaldeRix.Report.Manager
                 return bRetVal;
             }
 
-            _Output_Stream.Position = 1;
+            _Output_Stream.Position = 0;
             StreamReader stReader = new StreamReader(_Output_Stream);
             string xmlOutput = stReader.ReadToEnd().ToString();
             if (xmlOutput.Length > 0)
@@ -2153,6 +2154,7 @@ namespace _jaldeRix.Report.Manager
                 if (_key != null)
                 {
                     object iValCount = _key.GetValue(regValue, "xyz123");
+                    _key.Close();
                     if (iValCount.ToString().Equals("xyz123") == false)
                     {
                         RetValue = iValCount.ToString();
@@ -2164,6 +2166,7 @@ namespace _jaldeRix.Report.Manager
                     if (_key != null)
                     {
                         object iValCount = _key.GetValue(regValue, "xyz123");
+                        _key.Close();
                         if (iValCount.ToString().Equals("xyz123") == false)
                         {
                             RetValue = iValCount.ToString();
@@ -2392,7 +2395,7 @@ namespace _jaldeRix.Report.Manager
                 }
             }
 
-            _Output_Stream.Position = 1;
+            _Output_Stream.Position = 0;
             StreamReader stReader = new StreamReader(_Output_Stream);
             string xmlOutput = stReader.ReadToEnd().ToString();
 

@@ -130,6 +130,7 @@ namespace jaldeRix.Report.Manager
             if (rKeyCU != null)
             {
                 rValue = rKeyCU.GetValue("ReportsPath", "xyz123");
+                rKeyCU.Close();
                 if (!rValue.ToString().Equals("xyz123"))
                 {
                     ret = rValue.ToString().Trim();
@@ -140,6 +141,7 @@ namespace jaldeRix.Report.Manager
             if (rKeyLM != null)
             {
                 rValue = rKeyLM.GetValue("ReportsPath", "xyz123");
+                rKeyLM.Close();
                 if (!rValue.ToString().Equals("xyz123"))
                 {
                     ret = rValue.ToString().Trim();

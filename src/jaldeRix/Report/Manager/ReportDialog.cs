@@ -231,6 +231,7 @@ namespace jaldeRix.Report.Manager
                 // "xyz123" is a default that marks a missing value. A stored value equal to that
                 // text is treated as missing too.
                 rValue = rKeyCU.GetValue(regValue, "xyz123");
+                rKeyCU.Close();
                 if (!rValue.ToString().Equals("xyz123"))
                 {
                     ret = rValue.ToString().Trim();
@@ -242,6 +243,7 @@ namespace jaldeRix.Report.Manager
             if (rKeyLM != null)
             {
                 rValue = rKeyLM.GetValue(regValue, "xyz123");
+                rKeyLM.Close();
                 if (!rValue.ToString().Equals("xyz123"))
                 {
                     ret = rValue.ToString().Trim();
