@@ -33,7 +33,10 @@ namespace _branoVo.Report.Utilities
             {
                 key = Registry.LocalMachine.OpenSubKey(DesignRegPath + @"\Design\20-20 Reports");
             }
-            return key == null ? new string[0] : key.GetSubKeyNames();
+            using (key)
+            {
+                return key == null ? new string[0] : key.GetSubKeyNames();
+            }
         }
 
         /// <summary>"1" when the numbered right is recorded as granted, else "0".</summary>
@@ -50,11 +53,13 @@ namespace _branoVo.Report.Utilities
         {
             foreach (RegistryKey hive in new RegistryKey[] { Registry.CurrentUser, Registry.LocalMachine })
             {
-                RegistryKey key = hive.OpenSubKey(KeyPath);
-                object value = key == null ? null : key.GetValue(ValueName);
-                if (value != null)
+                using (RegistryKey key = hive.OpenSubKey(KeyPath))
                 {
-                    return value.ToString();
+                    object value = key == null ? null : key.GetValue(ValueName);
+                    if (value != null)
+                    {
+                        return value.ToString();
+                    }
                 }
             }
             return "";
