@@ -167,20 +167,20 @@ namespace jaldeRix.Report.Manager
         private Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
             Assembly assemblyToReturn = null;
-            string fileNameWithoutDLL = args.Name;
-            string[] sliptdFileName = fileNameWithoutDLL.Split(',');
-            string librayName = sliptdFileName[0];
+            string assemblyFullName = args.Name;
+            string[] assemblyNameParts = assemblyFullName.Split(',');
+            string libraryName = assemblyNameParts[0];
             bool isModuleLoaded = false;
             //Check manager folder
             try
             {
-                if (File.Exists(assPathManager + "\\" + librayName + ".dll") == true)
+                if (File.Exists(assPathManager + "\\" + libraryName + ".dll") == true)
                 {
-                    assemblyToReturn = Assembly.LoadFrom(assPathManager + "\\" + librayName + ".dll");
+                    assemblyToReturn = Assembly.LoadFrom(assPathManager + "\\" + libraryName + ".dll");
                 }
-                else if (File.Exists(assPathManager + "\\" + librayName) == true)
+                else if (File.Exists(assPathManager + "\\" + libraryName) == true)
                 {
-                    assemblyToReturn = Assembly.LoadFrom(assPathManager + "\\" + librayName);
+                    assemblyToReturn = Assembly.LoadFrom(assPathManager + "\\" + libraryName);
                 }
 
                 if (assemblyToReturn != null)
@@ -197,13 +197,13 @@ namespace jaldeRix.Report.Manager
             {
                 if (isModuleLoaded == false)
                 {
-                    if (File.Exists(assPath + "\\" + librayName + ".dll") == true)
+                    if (File.Exists(assPath + "\\" + libraryName + ".dll") == true)
                     {
-                        assemblyToReturn = Assembly.LoadFrom(assPath + "\\" + librayName + ".dll");
+                        assemblyToReturn = Assembly.LoadFrom(assPath + "\\" + libraryName + ".dll");
                     }
-                    else if (File.Exists(assPath + "\\" + librayName) == true)
+                    else if (File.Exists(assPath + "\\" + libraryName) == true)
                     {
-                        assemblyToReturn = Assembly.LoadFrom(assPath + "\\" + librayName);
+                        assemblyToReturn = Assembly.LoadFrom(assPath + "\\" + libraryName);
                     }
 
                     if (assemblyToReturn != null)
