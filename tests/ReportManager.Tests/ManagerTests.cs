@@ -125,7 +125,7 @@ namespace ReportManager.Tests
             Action<Form> countAndCancel = form =>
             {
                 listed = ((ListBox)form.Controls.Find("lstBox", true)[0]).Items.Count;
-                Installation.Click(form, "bntCancel");
+                Installation.Click(form, "btnCancel");
             };
 
             install.Run(countAndCancel);
@@ -203,7 +203,7 @@ namespace ReportManager.Tests
         public void OptionsCancelSavesNothingAndShowsNoError()
         {
             string before = File.ReadAllText(install.PathOf(CatalogOptions));
-            Assert.Equal(0, install.Run(form => Installation.Click(form, form.Name == "OptionDialog" ? "bntCancel" : "btnOk")));
+            Assert.Equal(0, install.Run(form => Installation.Click(form, form.Name == "OptionDialog" ? "btnCancel" : "btnOk")));
             Assert.Empty(install.Messages);
             Assert.Null(install.ViewerTitle);
             Assert.Equal(before, File.ReadAllText(install.PathOf(CatalogOptions)));

@@ -23,7 +23,7 @@ namespace _jaldeRix.Report.OptionDialog
             InitializeComponent();
             OptionsList = OptionsData;
             btnOk.Text = xmlUtil.GetRessource(ResXSource, "BTN Ok", "Ok");
-            bntCancel.Text = xmlUtil.GetRessource(ResXSource, "BTN Cancel", "Cancel");
+            btnCancel.Text = xmlUtil.GetRessource(ResXSource, "BTN Cancel", "Cancel");
 
             XslCompiledTransform xslLayout = new XslCompiledTransform();
             xslLayout.Load(XslPath);
@@ -102,7 +102,7 @@ namespace _jaldeRix.Report.OptionDialog
             DialogResult = DialogResult.OK;
         }
 
-        private void bntCancel_Click(object sender, EventArgs e)
+        private void btnCancel_Click(object sender, EventArgs e)
         {
             DialogStatus = "CANCELLED";
             DialogResult = DialogResult.Cancel;
@@ -112,7 +112,7 @@ namespace _jaldeRix.Report.OptionDialog
         private System.ComponentModel.IContainer components = null;
         private Panel pnlFields;
         private Button btnOk;
-        private Button bntCancel;
+        private Button btnCancel;
         private XmlDocument OptionsList;
         private string DialogStatus = "";
         private List<KeyValuePair<XmlNode, TextBox>> FieldBoxes = new List<KeyValuePair<XmlNode, TextBox>>();
@@ -130,7 +130,7 @@ namespace _jaldeRix.Report.OptionDialog
         {
             this.pnlFields = new System.Windows.Forms.Panel();
             this.btnOk = new System.Windows.Forms.Button();
-            this.bntCancel = new System.Windows.Forms.Button();
+            this.btnCancel = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
             // pnlFields
@@ -155,26 +155,26 @@ namespace _jaldeRix.Report.OptionDialog
             this.btnOk.UseVisualStyleBackColor = true;
             this.btnOk.Click += new System.EventHandler(this.btnOk_Click);
             // 
-            // bntCancel
+            // btnCancel
             // 
-            this.bntCancel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.bntCancel.Location = new System.Drawing.Point(304, 228);
-            this.bntCancel.Name = "bntCancel";
-            this.bntCancel.Size = new System.Drawing.Size(68, 22);
-            this.bntCancel.TabIndex = 2;
-            this.bntCancel.Text = "Cancel";
-            this.bntCancel.UseVisualStyleBackColor = true;
-            this.bntCancel.Click += new System.EventHandler(this.bntCancel_Click);
+            this.btnCancel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.btnCancel.Location = new System.Drawing.Point(304, 228);
+            this.btnCancel.Name = "btnCancel";
+            this.btnCancel.Size = new System.Drawing.Size(68, 22);
+            this.btnCancel.TabIndex = 2;
+            this.btnCancel.Text = "Cancel";
+            this.btnCancel.UseVisualStyleBackColor = true;
+            this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
             // 
             // OptionDialog
             // 
             this.AcceptButton = this.btnOk;
-            this.CancelButton = this.bntCancel;
+            this.CancelButton = this.btnCancel;
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(384, 261);
             this.ControlBox = false;
-            this.Controls.Add(this.bntCancel);
+            this.Controls.Add(this.btnCancel);
             this.Controls.Add(this.btnOk);
             this.Controls.Add(this.pnlFields);
             this.MinimumSize = new System.Drawing.Size(260, 160);

@@ -27,7 +27,7 @@ namespace jaldeRix.Report.Manager
             InitializeComponent();
             ResXRessource = ResXSource;
             btnOk.Text = xmlUtil.GetRessource(ResXRessource, "BTN Ok", "Ok");
-            bntCancel.Text = xmlUtil.GetRessource(ResXRessource, "BTN Cancel", "Cancel");
+            btnCancel.Text = xmlUtil.GetRessource(ResXRessource, "BTN Cancel", "Cancel");
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace jaldeRix.Report.Manager
             this.DialogResult = DialogResult.OK;
         }
 
-        private void bntCancel_Click(object sender, EventArgs e)
+        private void btnCancel_Click(object sender, EventArgs e)
         {
             DialogResult = DialogResult.Cancel;
         }
@@ -386,7 +386,7 @@ namespace jaldeRix.Report.Manager
         private System.ComponentModel.IContainer components = null;
         private ListBox lstBox;
         private Button btnOk;
-        private Button bntCancel;
+        private Button btnCancel;
         public string[] subKeyRptList;
         public object rptSelected;
         //AR6: Support alternative Ressource
@@ -408,7 +408,7 @@ namespace jaldeRix.Report.Manager
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ReportDialog));
             this.lstBox = new System.Windows.Forms.ListBox();
             this.btnOk = new System.Windows.Forms.Button();
-            this.bntCancel = new System.Windows.Forms.Button();
+            this.btnCancel = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
             // lstBox
@@ -437,17 +437,17 @@ namespace jaldeRix.Report.Manager
             this.btnOk.UseVisualStyleBackColor = true;
             this.btnOk.Click += new System.EventHandler(this.btnOk_Click);
             // 
-            // bntCancel
+            // btnCancel
             // 
-            this.bntCancel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.bntCancel.Location = new System.Drawing.Point(170, 52);
-            this.bntCancel.Margin = new System.Windows.Forms.Padding(2);
-            this.bntCancel.Name = "bntCancel";
-            this.bntCancel.Size = new System.Drawing.Size(68, 22);
-            this.bntCancel.TabIndex = 2;
-            this.bntCancel.Text = "Cancel";
-            this.bntCancel.UseVisualStyleBackColor = true;
-            this.bntCancel.Click += new System.EventHandler(this.bntCancel_Click);
+            this.btnCancel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.btnCancel.Location = new System.Drawing.Point(170, 52);
+            this.btnCancel.Margin = new System.Windows.Forms.Padding(2);
+            this.btnCancel.Name = "btnCancel";
+            this.btnCancel.Size = new System.Drawing.Size(68, 22);
+            this.btnCancel.TabIndex = 2;
+            this.btnCancel.Text = "Cancel";
+            this.btnCancel.UseVisualStyleBackColor = true;
+            this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
             // 
             // ReportDialog
             // 
@@ -455,7 +455,7 @@ namespace jaldeRix.Report.Manager
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(244, 211);
             this.ControlBox = false;
-            this.Controls.Add(this.bntCancel);
+            this.Controls.Add(this.btnCancel);
             this.Controls.Add(this.btnOk);
             this.Controls.Add(this.lstBox);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
