@@ -1461,7 +1461,7 @@ namespace _jaldeRix.Report.Manager
         private bool LaunchXSLTransformation(ref string FilePath, ref XmlDocument xmlDesDoc)
         {
             bool bRetVal = false;
-            XslTransform _Trans = new XslTransform();
+            XslTransform _Trans = null;
             MemoryStream _Output_Stream = new MemoryStream();
             try
             {
@@ -1510,8 +1510,7 @@ namespace _jaldeRix.Report.Manager
                     int iPosStart = xmlOutput.IndexOf("<?xml");
                     if (iPosStart > 0)
                     {
-                        string xmlOutputTmp = (string)xmlOutput.Substring(iPosStart);
-                        xmlOutput = xmlOutputTmp;
+                        xmlOutput = xmlOutput.Substring(iPosStart);
                     }
                     xmlDesDoc.LoadXml(xmlOutput.ToString());
                     bRetVal = true;
@@ -2153,11 +2152,11 @@ namespace _jaldeRix.Report.Manager
                 RegistryKey _key = Registry.CurrentUser.OpenSubKey(RegName);
                 if (_key != null)
                 {
-                    object iValCount = _key.GetValue(regValue, "xyz123");
+                    object keyValue = _key.GetValue(regValue, "xyz123");
                     _key.Close();
-                    if (iValCount.ToString().Equals("xyz123") == false)
+                    if (keyValue.ToString().Equals("xyz123") == false)
                     {
-                        RetValue = iValCount.ToString();
+                        RetValue = keyValue.ToString();
                     }
                 }
                 if (RetValue.Equals(""))
@@ -2165,11 +2164,11 @@ namespace _jaldeRix.Report.Manager
                     _key = Registry.LocalMachine.OpenSubKey(RegName);
                     if (_key != null)
                     {
-                        object iValCount = _key.GetValue(regValue, "xyz123");
+                        object keyValue = _key.GetValue(regValue, "xyz123");
                         _key.Close();
-                        if (iValCount.ToString().Equals("xyz123") == false)
+                        if (keyValue.ToString().Equals("xyz123") == false)
                         {
-                            RetValue = iValCount.ToString();
+                            RetValue = keyValue.ToString();
                         }
                     }
                 }
@@ -2506,7 +2505,7 @@ namespace _jaldeRix.Report.Manager
                         string bICCRunning = "";
                         try
                         {
-                            object iIsRunning = (object)tpe.InvokeMember("Is2020DesignRunning", BindingFlags.InvokeMethod, null, oReturn, null);
+                            object iIsRunning = tpe.InvokeMember("Is2020DesignRunning", BindingFlags.InvokeMethod, null, oReturn, null);
                             bICCRunning = iIsRunning.ToString();
                         }
                         catch
@@ -2532,7 +2531,6 @@ namespace _jaldeRix.Report.Manager
                             if (sDocName.Length > 0)
                             {
                                 Params = null;
-                                string boolRetVal = "";
                                 string sMacVarVal = "";
                                 oParamMod = new ParameterModifier[1] { new ParameterModifier(2) };
                                 // The macro name is passed by value and the second argument by
@@ -2547,8 +2545,7 @@ namespace _jaldeRix.Report.Manager
                                     object bParamRet = tpe.InvokeMember("ReadCustomDocMacro", BindingFlags.InvokeMethod, null, oReturn, Params, oParamMod, null, null);
                                     if (bParamRet.ToString() == "True")
                                     {
-                                        boolRetVal = Params[1].ToString().Trim();
-                                        sarg = boolRetVal.ToString();
+                                        sarg = Params[1].ToString().Trim();
                                     }
                                     else
                                     {
@@ -2611,7 +2608,7 @@ namespace _jaldeRix.Report.Manager
                         string bICCRunning = "";
                         try
                         {
-                            object iIsRunning = (object)tpe.InvokeMember("Is2020DesignRunning", BindingFlags.InvokeMethod, null, oReturn, null);
+                            object iIsRunning = tpe.InvokeMember("Is2020DesignRunning", BindingFlags.InvokeMethod, null, oReturn, null);
                             bICCRunning = iIsRunning.ToString();
                         }
                         catch
