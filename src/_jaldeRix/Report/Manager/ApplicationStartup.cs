@@ -2665,7 +2665,7 @@ namespace _jaldeRix.Report.Manager
         /// <returns> True if the call was successful</returns>
         private TypeEventReturn LaunchFunctionCallBeforeOptDlg(string sName, string sObject, string sFunction, string DesignRegistryKey, string RptOptionPath, string RptFolder, string RptProgDataFolder, ref XmlDocument xmlOptDoc, ref XmlDocument xmlDesDoc)
         {
-            int bRetVal = 0;
+            TypeEventReturn bRetVal = TypeEventReturn.OK;
             Assembly objAssembly = null;
             System.Type objType = null;
             string strManagerAssemblyPath = PathAddBack(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
@@ -2731,11 +2731,11 @@ namespace _jaldeRix.Report.Manager
                         // Set retval
                         if (oMeth != null)
                         {
-                            bRetVal = (int)oMeth;
+                            bRetVal = (TypeEventReturn)(int)oMeth;
                         }
 
                         // USER CLICKED OK
-                        if (bRetVal == 0)
+                        if (bRetVal == TypeEventReturn.OK)
                         {
                             if (Valxml.Length > 0)
                             {
@@ -2747,7 +2747,7 @@ namespace _jaldeRix.Report.Manager
                             }
                         }
                         // USER EXITED WITH ERROR
-                        if (bRetVal == 0 || bRetVal == 3)
+                        if (bRetVal == TypeEventReturn.OK || bRetVal == TypeEventReturn.ERROR)
                         {
                             if (strRet.Length > 0)
                             {
@@ -2768,7 +2768,7 @@ namespace _jaldeRix.Report.Manager
                                 if (strRet.Length > 0)
                                 {
                                     MessageBox.Show(strRet);
-                                    bRetVal = 1;
+                                    bRetVal = TypeEventReturn.CANCEL;
                                 }
                                 xDoc = null;
                             }
@@ -2787,12 +2787,12 @@ namespace _jaldeRix.Report.Manager
                     catch
                     {
                         MessageBox.Show(xmlUtil.GetRessource(CommonResXFile, "ERR CUSTOM METHOD DLL", "Unable to load library method : ") + sFunction);
-                        bRetVal = 1;
+                        bRetVal = TypeEventReturn.CANCEL;
                     }
                 }
                 objAssembly = null;
             }
-            return (TypeEventReturn)bRetVal;
+            return bRetVal;
         }
 
         /// <summary>
@@ -2804,7 +2804,7 @@ namespace _jaldeRix.Report.Manager
         /// <returns> True if the call was successful</returns>
         private TypeEventReturn LaunchFunctionCall(string sName, string sObject, string sFunction, string DesignRegistryKey, string RptOptionPath, string RptFolder, string RptProgDataFolder, ref XmlDocument xmlDesDoc)
         {
-            int bRetVal = 0;
+            TypeEventReturn bRetVal = TypeEventReturn.OK;
             Assembly objAssembly = null;
             System.Type objType = null;
             string strManagerAssemblyPath = PathAddBack(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
@@ -2864,18 +2864,18 @@ namespace _jaldeRix.Report.Manager
                         // Set retval
                         if (oMeth != null)
                         {
-                            bRetVal = (int)oMeth;
+                            bRetVal = (TypeEventReturn)(int)oMeth;
                         }
 
                         // USER CLICKED OK USE XML MODIFIED
                         oMeth = null;
-                        if (bRetVal == 0 && Valxml.Length > 0)
+                        if (bRetVal == TypeEventReturn.OK && Valxml.Length > 0)
                         {
                             xmlDesDoc.LoadXml(Valxml);
                         }
 
                         // USER EXITED WITH ERROR
-                        if (bRetVal == 0 || bRetVal == 3)
+                        if (bRetVal == TypeEventReturn.OK || bRetVal == TypeEventReturn.ERROR)
                         {
                             if (strRet.Length > 0)
                             {
@@ -2896,7 +2896,7 @@ namespace _jaldeRix.Report.Manager
                                 if (strRet.Length > 0)
                                 {
                                     MessageBox.Show(strRet);
-                                    bRetVal = 1;
+                                    bRetVal = TypeEventReturn.CANCEL;
                                 }
                                 xDoc = null;
                             }
@@ -2914,14 +2914,14 @@ namespace _jaldeRix.Report.Manager
                     catch
                     {
                         MessageBox.Show(xmlUtil.GetRessource(CommonResXFile, "ERR CUSTOM METHOD DLL", "Unable to load library method : ") + sFunction);
-                        bRetVal = 1;
+                        bRetVal = TypeEventReturn.CANCEL;
                     }
 
                     objType = null;
                 }
                 objAssembly = null;
             }
-            return (TypeEventReturn)bRetVal;
+            return bRetVal;
         }
 
         /// <summary>
