@@ -1550,7 +1550,7 @@ namespace _jaldeRix.Report.Manager
             XmlNode nodexml = null;
             XmlNode tmpNode;
             string nodeName = "";
-            string NodeValue = "";
+            string parentName = "";
             string strRptId = "";
             string strLocalOpt = "";
             string strOpt = "";
@@ -1596,7 +1596,7 @@ namespace _jaldeRix.Report.Manager
                 if (CurrentNodeValueList != null)
                 {
                     nodeName = "";
-                    NodeValue = "";
+                    parentName = "";
                     strRptId = p_ReportInfo.SelectSingleNode("UniqueId").InnerText.ToString();
                     strLocalOpt = "<ReportOptions><Options>";
                     for (int ii = 0; ii < CurrentNodeValueList.Count; ii++)
@@ -1606,8 +1606,8 @@ namespace _jaldeRix.Report.Manager
                         tmpNode = nodexml.ParentNode;
                         if (tmpNode != null)
                         {
-                            NodeValue = tmpNode.Name;
-                            if (nodeName != "" && NodeValue != "")
+                            parentName = tmpNode.Name;
+                            if (nodeName != "" && parentName != "")
                             {
                                 // Each value is wrapped in its ancestor elements up to Options and
                                 // stored as CDATA. For example, General/Units="mm" becomes
@@ -1622,11 +1622,11 @@ namespace _jaldeRix.Report.Manager
                                 // node. Its name "#document" is not empty, so ParentNode becomes
                                 // null and the loop throws; the catch below then skips saving the
                                 // macro.
-                                while (!NodeValue.Equals("Options") && !NodeValue.Equals(""))
+                                while (!parentName.Equals("Options") && !parentName.Equals(""))
                                 {
-                                    strOpt = "<" + NodeValue.ToString() + ">" + strOpt + "</" + NodeValue.ToString() + ">";
+                                    strOpt = "<" + parentName.ToString() + ">" + strOpt + "</" + parentName.ToString() + ">";
                                     tmpNode = tmpNode.ParentNode;
-                                    NodeValue = tmpNode.Name;
+                                    parentName = tmpNode.Name;
                                 }
                                 strLocalOpt = strLocalOpt + strOpt;
                             }
@@ -1682,7 +1682,7 @@ namespace _jaldeRix.Report.Manager
             if (CurrentNodeValueList != null)
             {
                 nodeName = "";
-                NodeValue = "";
+                parentName = "";
                 XmlNode NewNodeValue = null;
                 try
                 {
@@ -1690,14 +1690,14 @@ namespace _jaldeRix.Report.Manager
                     {
                         nodexml = CurrentNodeValueList.Item(ii);
                         nodeName = nodexml.Name;
-                        NodeValue = nodexml.ParentNode.Name;
-                        if (nodeName != "" && NodeValue != "")
+                        parentName = nodexml.ParentNode.Name;
+                        if (nodeName != "" && parentName != "")
                         {
                             // The matching node in the file is located by parent name and element
                             // name only. For example, General/Units finds the first
                             // "//General/Units[@Scope='Report']" anywhere in the file. Its content
                             // is replaced with a single CDATA section.
-                            NewNodeValue = LocalFileOpt.SelectSingleNode("//" + NodeValue + "/" + nodeName + "[@Scope='Report']");
+                            NewNodeValue = LocalFileOpt.SelectSingleNode("//" + parentName + "/" + nodeName + "[@Scope='Report']");
                             if (NewNodeValue != null)
                             {
                                 NewNodeValue.InnerText = "";
@@ -1705,7 +1705,7 @@ namespace _jaldeRix.Report.Manager
                             }
                             else
                             {
-                                WriteLog(xmlUtil.GetRessource(CommonResXFile, "MSG UnableToUpdateNode", "Unable to update node: ") + "//" + NodeValue + "/" + nodeName + "[@Scope='Report']", "ReportManager(SaveOptionsXML)");
+                                WriteLog(xmlUtil.GetRessource(CommonResXFile, "MSG UnableToUpdateNode", "Unable to update node: ") + "//" + parentName + "/" + nodeName + "[@Scope='Report']", "ReportManager(SaveOptionsXML)");
                             }
                         }
                     }
