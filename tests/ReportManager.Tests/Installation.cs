@@ -61,6 +61,17 @@ namespace ReportManager.Tests
             doc.Save(PathOf(Relative));
         }
 
+        /// <summary>Appends the XML text to the node that ParentXPath names in the file.</summary>
+        public void Append(string Relative, string ParentXPath, string Xml)
+        {
+            Edit(Relative, doc =>
+            {
+                XmlDocumentFragment fragment = doc.CreateDocumentFragment();
+                fragment.InnerXml = Xml;
+                doc.SelectSingleNode(ParentXPath).AppendChild(fragment);
+            });
+        }
+
         public void SetRegistry(string SubKey, string Name, string Value)
         {
             Registry.CurrentUser.CreateSubKey(Key + "\\" + SubKey).SetValue(Name, Value);

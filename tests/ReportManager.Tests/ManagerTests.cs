@@ -91,8 +91,8 @@ namespace ReportManager.Tests
                 + "<xsl:template match='@*|node()'><xsl:copy><xsl:apply-templates select='@*|node()'/></xsl:copy></xsl:template>"
                 + "<xsl:template match='Catalog'><xsl:copy><xsl:apply-templates/><Item><Code>T100</Code></Item></xsl:copy></xsl:template>"
                 + "</xsl:stylesheet>");
-            install.Edit(CatalogOptions, doc => doc.DocumentElement.AppendChild(doc.ReadNode(XmlReader.Create(new StringReader(
-                "<PostDialogEvents><Event Type='XSL'><FilePath>AddItem.xsl</FilePath></Event></PostDialogEvents>")))));
+            install.Append(CatalogOptions, "ReportOptions",
+                "<PostDialogEvents><Event Type='XSL'><FilePath>AddItem.xsl</FilePath></Event></PostDialogEvents>");
 
             Assert.Equal(3, SilentCatalogOutput().SelectNodes("//Catalog/Item").Count);
         }
@@ -101,9 +101,9 @@ namespace ReportManager.Tests
         public void FunctionPluginEventChangesTheOptions()
         {
             File.Copy(typeof(TitlePlugin).Assembly.Location, install.PathOf("Reports/Catalog/ReportManager.Tests.dll"));
-            install.Edit(CatalogOptions, doc => doc.DocumentElement.AppendChild(doc.ReadNode(XmlReader.Create(new StringReader(
+            install.Append(CatalogOptions, "ReportOptions",
                 "<PreDialogEvents><Event Type='FUNCTION'><Name>ReportManager.Tests.dll</Name>"
-                + "<Object>ReportManager.Tests.TitlePlugin</Object><Function>Run</Function></Event></PreDialogEvents>")))));
+                + "<Object>ReportManager.Tests.TitlePlugin</Object><Function>Run</Function></Event></PreDialogEvents>");
 
             Assert.Equal("Set by plug-in", SilentCatalogOutput().SelectSingleNode("Project/Design/Options/General/Title").InnerText);
         }
@@ -119,8 +119,8 @@ namespace ReportManager.Tests
         [Fact]
         public void RegistryValidationHidesReportUntilTheValueMatches()
         {
-            install.Edit("Data/2020Reports/ReportListing.xml", doc => doc.SelectSingleNode("//Report[UniqueId='EXP01']").AppendChild(doc.ReadNode(XmlReader.Create(new StringReader(
-                "<RegistryValidation><RegPath>Options</RegPath><RegKey>Export</RegKey><ValueEqual>1</ValueEqual></RegistryValidation>")))));
+            install.Append("Data/2020Reports/ReportListing.xml", "//Report[UniqueId='EXP01']",
+                "<RegistryValidation><RegPath>Options</RegPath><RegKey>Export</RegKey><ValueEqual>1</ValueEqual></RegistryValidation>");
             int listed = -1;
             Action<Form> countAndCancel = form =>
             {
@@ -250,7 +250,7 @@ namespace ReportManager.Tests
         [Fact]
         public void EncodedDataRequestGivesTheSameRows()
         {
-            install.Edit("Data/2020Reports/ReportListing.xml", doc => doc.SelectSingleNode("//Report[UniqueId='CAT01']").AppendChild(doc.CreateElement("GetDataXprtManager")));
+            install.Append("Data/2020Reports/ReportListing.xml", "//Report[UniqueId='CAT01']", "<GetDataXprtManager/>");
             Assert.Equal(0, install.Run(null, "Silent=Y", "ReportId=CAT01", "SilentOpt=Y"));
             Assert.Empty(install.Messages);
             Assert.Equal(2, install.ViewerRows);
